@@ -790,7 +790,7 @@ public partial class MainViewModel : ObservableObject
                 return SelectedContentType switch
                 {
                     ContentType.TextUrl => TextInput,
-                    ContentType.Wifi => new WiFi(WifiSsid, WifiPassword, WiFi.Authentication.WPA, WifiHidden).ToString(),
+                    ContentType.Wifi => new WiFi(WifiSsid, WifiPassword, Enum.Parse<WiFi.Authentication>(WifiAuth), WifiHidden).ToString(),
                     ContentType.Email => new Mail(EmailTo, EmailSubject, EmailBody).ToString(),
                     ContentType.Sms => new SMS(SmsNumber, SmsMessage).ToString(),
                     ContentType.Geo => new Geolocation(GeoLat, GeoLon, Geolocation.GeolocationEncoding.GEO).ToString(),

@@ -63,13 +63,11 @@ public static class AboutWindowFactory
             LicenseStatus = CreateLicenseStatus(licenseConfig),
             ThirdPartyComponents = new[]
             {
-                new CydetraAboutThirdPartyComponent("PdfSharp", "6.2.3", "MIT", "https://www.nuget.org/packages/PdfSharp/6.2.3/license"),
+                new CydetraAboutThirdPartyComponent("PdfSharp", "6.2.4", "MIT", "https://www.nuget.org/packages/PdfSharp/6.2.4/license"),
                 new CydetraAboutThirdPartyComponent("QRCoder", "1.7.0", "MIT", "https://github.com/codebude/QRCoder/blob/master/LICENSE.txt"),
-                new CydetraAboutThirdPartyComponent("QRCoder.Xaml", "1.7.0", "MIT", "https://github.com/codebude/QRCoder/blob/master/LICENSE.txt"),
                 new CydetraAboutThirdPartyComponent("Microsoft.Extensions.DependencyInjection", "10.0.1", "MIT", "https://licenses.nuget.org/MIT"),
-                new CydetraAboutThirdPartyComponent("Microsoft.Extensions.Logging", "10.0.1", "MIT", "https://licenses.nuget.org/MIT"),
                 new CydetraAboutThirdPartyComponent("CommunityToolkit.Mvvm", "8.4.0", "MIT", "https://github.com/CommunityToolkit/dotnet/blob/main/License.md"),
-                new CydetraAboutThirdPartyComponent("SixLabors.ImageSharp", "3.1.12", "Apache-2.0", "https://github.com/SixLabors/ImageSharp/blob/main/LICENSE"),
+                new CydetraAboutThirdPartyComponent("SixLabors.ImageSharp", "2.1.13", "Apache-2.0", "https://github.com/SixLabors/ImageSharp/blob/main/LICENSE"),
             },
             EnterLicenseAsync = owner => EnterLicenseAsync(owner, licenseConfig),
             DeactivateLicenseAsync = owner => DeactivateLicenseAsync(owner, licenseConfig),
