@@ -11,7 +11,9 @@ using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using QRCoder;
 using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.Formats;
 using SixLabors.ImageSharp.Formats.Png;
+using SixLabors.ImageSharp.Formats.Tiff;
 using SixLabors.ImageSharp.Formats.Webp;
 using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
@@ -93,7 +95,7 @@ public partial class QrService
         using var square = new Image<Rgba32>(icon.Width + 2 * border, icon.Height + 2 * border, new Rgba32(background[0], background[1], background[2], background[3]));
         square.Mutate(x => x.DrawImage(icon, new Point(border, border), 1f));
         image.Mutate(x => x.DrawImage(square, new Point((image.Width - square.Width) / 2, (image.Height - square.Height) / 2), 1f));
-        return Encode(image, (img, stream) => img.SaveAsPng(stream, RgbaPng));
+        return Encode(image, RgbaPng);
     }
 
     /// <summary>
@@ -134,7 +136,7 @@ public partial class QrService
     public byte[] GenerateWebP(string payload, string eccLevel, int pixelsPerModule, string foregroundHex, string backgroundHex, LogoSettings logo)
     {
         using var image = Image.Load<Rgba32>(GeneratePngBytes(payload, eccLevel, pixelsPerModule, foregroundHex, backgroundHex, logo));
-        return Encode(image, (img, stream) => img.SaveAsWebp(stream, new WebpEncoder { FileFormat = WebpFileFormatType.Lossless }));
+        return Encode(image, new WebpEncoder { FileFormat = WebpFileFormatType.Lossless });
     }
 
     /// <summary>
@@ -143,7 +145,7 @@ public partial class QrService
     public byte[] GenerateTiff(string payload, string eccLevel, int pixelsPerModule, string foregroundHex, string backgroundHex, LogoSettings logo)
     {
         using var image = Image.Load<Rgba32>(GeneratePngBytes(payload, eccLevel, pixelsPerModule, foregroundHex, backgroundHex, logo));
-        return Encode(image, (img, stream) => img.SaveAsTiff(stream));
+        return Encode(image, new TiffEncoder());
     }
 
     /// <summary>
@@ -158,7 +160,7 @@ public partial class QrService
             image.Mutate(x => x.Resize(new ResizeOptions { Size = new Size(256, 256), Mode = ResizeMode.Max, Sampler = KnownResamplers.NearestNeighbor }));
         }
 
-        var png = Encode(image, (img, stream) => img.SaveAsPng(stream, RgbaPng));
+        var png = Encode(image, RgbaPng);
         using var output = new MemoryStream();
         using (var writer = new BinaryWriter(output))
         {
@@ -213,10 +215,13 @@ public partial class QrService
         }
     }
 
-    private static byte[] Encode(Image<Rgba32> image, Action<Image<Rgba32>, Stream> save)
+    /// <summary>
+    /// Returns the image's bytes in the encoder's format.
+    /// </summary>
+    private static byte[] Encode(Image image, IImageEncoder encoder)
     {
         using var stream = new MemoryStream();
-        save(image, stream);
+        image.Save(stream, encoder);
         return stream.ToArray();
     }
 }
