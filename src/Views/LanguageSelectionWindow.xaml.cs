@@ -1,8 +1,8 @@
 /*
  * Lets the user pick a language from radio buttons in the group "Language", each carrying its
- * language code in Tag. The constructor pre-checks the button tagged "de". OK copies the checked
- * button's tag into SelectedLanguageCode. Both lookups walk the window's visual tree through
- * FindVisualChildren.
+ * language code in Tag. Once the window has loaded, the button tagged "de" is pre-checked. OK
+ * copies the checked button's tag into SelectedLanguageCode. Both lookups walk the window's visual
+ * tree through FindVisualChildren.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -21,10 +21,13 @@ public partial class LanguageSelectionWindow : CydetraDlgWindow
     {
         this.InitializeComponent();
 
-        // Setze aktuelle Auswahl
-        var germanButton = this.FindRadioButton("de");
-        if (germanButton != null)
-            germanButton.IsChecked = true;
+        // Setze aktuelle Auswahl, sobald der visuelle Baum steht
+        this.Loaded += (_, _) =>
+        {
+            var germanButton = this.FindRadioButton("de");
+            if (germanButton != null)
+                germanButton.IsChecked = true;
+        };
     }
 
     private void Ok_Click(object sender, RoutedEventArgs e)
