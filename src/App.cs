@@ -186,16 +186,15 @@ public partial class App : Application
             MainWindow = mainWindow;
             mainWindow.Show();
 
-            var appForMessages = Current;
             // These texts are read after ApplyLanguage, so they are localized. English fallbacks
             // cover keys that are missing.
-            var updateMessage = appForMessages?.TryFindResource("Update_Message") as string
+            var updateMessage = Current?.TryFindResource("Update_Message") as string
                 ?? "A new version is available. Do you want to open the update page?";
-            var updateTitle = appForMessages?.TryFindResource("Update_Title") as string
+            var updateTitle = Current?.TryFindResource("Update_Title") as string
                 ?? "Update Found";
-            var yesButton = appForMessages?.TryFindResource("Update_YesButton") as string
+            var yesButton = Current?.TryFindResource("Update_YesButton") as string
                 ?? "Open now";
-            var noButton = appForMessages?.TryFindResource("Update_NoButton") as string
+            var noButton = Current?.TryFindResource("Update_NoButton") as string
                 ?? "Later";
 
             var updateOptions = new UpdateCheckOptions
@@ -328,7 +327,7 @@ public partial class App : Application
                 }
             }
 
-            var uri = new Uri($"Resources/Themes/Theme.Light.xaml", UriKind.Relative);
+            var uri = new Uri("Resources/Themes/Theme.Light.xaml", UriKind.Relative);
             application.Resources.MergedDictionaries.Insert(0, new ResourceDictionary { Source = uri });
         }
         catch { }
