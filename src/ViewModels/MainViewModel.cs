@@ -421,37 +421,37 @@ public partial class MainViewModel : ObservableObject
                 // language. If Application.Current is null or a key is missing, the German
                 // fallback text is used. The strings are copied once, so existing headers keep the
                 // language that was active when the menu was built.
-                string filePrefix = Application.Current?.TryFindResource("Menu_File") as string ?? "Datei";
-                string generatePrefix = Application.Current?.TryFindResource("Btn_Generate") as string ?? "Generieren";
-                string logoSettingsPrefix = Application.Current?.TryFindResource("Btn_LogoSettings") as string ?? "Logo-Einstellungen";
-                string exportPngPrefix = Application.Current?.TryFindResource("Btn_SavePng") as string ?? "Als PNG exportieren";
-                string exportSvgPrefix = Application.Current?.TryFindResource("Btn_SaveSvg") as string ?? "Als SVG exportieren";
-                string exportPdfPrefix = Application.Current?.TryFindResource("Btn_SavePdf") as string ?? "Als PDF exportieren";
-                string exportWebPPrefix = Application.Current?.TryFindResource("Btn_SaveWebP") as string ?? "Als WebP exportieren";
-                string exportTiffPrefix = Application.Current?.TryFindResource("Btn_SaveTiff") as string ?? "Als TIFF exportieren";
-                string exportIcoPrefix = Application.Current?.TryFindResource("Btn_SaveIco") as string ?? "Als ICO exportieren";
-                string copyClipboardPrefix = Application.Current?.TryFindResource("Btn_CopyClipboard") as string ?? "In die Zwischenablage kopieren";
-                string exitPrefix = Application.Current?.TryFindResource("Btn_Exit") as string ?? "Beenden";
+                string fileHeader = Application.Current?.TryFindResource("Menu_File") as string ?? "Datei";
+                string generateHeader = Application.Current?.TryFindResource("Btn_Generate") as string ?? "Generieren";
+                string logoSettingsHeader = Application.Current?.TryFindResource("Btn_LogoSettings") as string ?? "Logo-Einstellungen";
+                string exportPngHeader = Application.Current?.TryFindResource("Btn_SavePng") as string ?? "Als PNG exportieren";
+                string exportSvgHeader = Application.Current?.TryFindResource("Btn_SaveSvg") as string ?? "Als SVG exportieren";
+                string exportPdfHeader = Application.Current?.TryFindResource("Btn_SavePdf") as string ?? "Als PDF exportieren";
+                string exportWebPHeader = Application.Current?.TryFindResource("Btn_SaveWebP") as string ?? "Als WebP exportieren";
+                string exportTiffHeader = Application.Current?.TryFindResource("Btn_SaveTiff") as string ?? "Als TIFF exportieren";
+                string exportIcoHeader = Application.Current?.TryFindResource("Btn_SaveIco") as string ?? "Als ICO exportieren";
+                string copyClipboardHeader = Application.Current?.TryFindResource("Btn_CopyClipboard") as string ?? "In die Zwischenablage kopieren";
+                string exitHeader = Application.Current?.TryFindResource("Btn_Exit") as string ?? "Beenden";
 
-                CydetraMenuItem fileMenu = CreateMenuItem(filePrefix);
+                CydetraMenuItem fileMenu = CreateMenuItem(fileHeader);
                 // Each entry that has a key registers a window shortcut. Gesture text such as
                 // "Strg+G" is for display only; the real binding comes from the key and modifier
                 // arguments.
-                fileMenu.Items.Add(CreateMenuItem(generatePrefix, GenerateCommand, "Strg+G", Key.G, ModifierKeys.Control));
-                fileMenu.Items.Add(CreateMenuItem(logoSettingsPrefix, OpenLogoSettingsCommand, "Strg+L", Key.L, ModifierKeys.Control));
+                fileMenu.Items.Add(CreateMenuItem(generateHeader, GenerateCommand, "Strg+G", Key.G, ModifierKeys.Control));
+                fileMenu.Items.Add(CreateMenuItem(logoSettingsHeader, OpenLogoSettingsCommand, "Strg+L", Key.L, ModifierKeys.Control));
                 fileMenu.Items.Add(new CydetraMenuSeparator());
-                fileMenu.Items.Add(CreateMenuItem(exportPngPrefix, SavePngCommand, "Strg+Shift+P", Key.P, ModifierKeys.Control | ModifierKeys.Shift));
-                fileMenu.Items.Add(CreateMenuItem(exportSvgPrefix, SaveSvgCommand, "Strg+Shift+S", Key.S, ModifierKeys.Control | ModifierKeys.Shift));
-                fileMenu.Items.Add(CreateMenuItem(exportPdfPrefix, SavePdfCommand, "Strg+Shift+D", Key.D, ModifierKeys.Control | ModifierKeys.Shift));
-                fileMenu.Items.Add(CreateMenuItem(exportWebPPrefix, SaveWebPCommand, "Strg+Shift+W", Key.W, ModifierKeys.Control | ModifierKeys.Shift));
-                fileMenu.Items.Add(CreateMenuItem(exportTiffPrefix, SaveTiffCommand, "Strg+Shift+T", Key.T, ModifierKeys.Control | ModifierKeys.Shift));
-                fileMenu.Items.Add(CreateMenuItem(exportIcoPrefix, SaveIcoCommand, "Strg+Shift+I", Key.I, ModifierKeys.Control | ModifierKeys.Shift));
+                fileMenu.Items.Add(CreateMenuItem(exportPngHeader, SavePngCommand, "Strg+Shift+P", Key.P, ModifierKeys.Control | ModifierKeys.Shift));
+                fileMenu.Items.Add(CreateMenuItem(exportSvgHeader, SaveSvgCommand, "Strg+Shift+S", Key.S, ModifierKeys.Control | ModifierKeys.Shift));
+                fileMenu.Items.Add(CreateMenuItem(exportPdfHeader, SavePdfCommand, "Strg+Shift+D", Key.D, ModifierKeys.Control | ModifierKeys.Shift));
+                fileMenu.Items.Add(CreateMenuItem(exportWebPHeader, SaveWebPCommand, "Strg+Shift+W", Key.W, ModifierKeys.Control | ModifierKeys.Shift));
+                fileMenu.Items.Add(CreateMenuItem(exportTiffHeader, SaveTiffCommand, "Strg+Shift+T", Key.T, ModifierKeys.Control | ModifierKeys.Shift));
+                fileMenu.Items.Add(CreateMenuItem(exportIcoHeader, SaveIcoCommand, "Strg+Shift+I", Key.I, ModifierKeys.Control | ModifierKeys.Shift));
                 fileMenu.Items.Add(new CydetraMenuSeparator());
-                fileMenu.Items.Add(CreateMenuItem(copyClipboardPrefix, CopyToClipboardCommand, "Strg+C", Key.C, ModifierKeys.Control));
+                fileMenu.Items.Add(CreateMenuItem(copyClipboardHeader, CopyToClipboardCommand, "Strg+C", Key.C, ModifierKeys.Control));
                 fileMenu.Items.Add(new CydetraMenuSeparator());
                 // Exit asks for confirmation first. Alt+F4 is recorded as a KeyBinding for this
                 // command, and the dialog's fallback texts are English rather than German.
-                fileMenu.Items.Add(CreateMenuItem(exitPrefix, new RelayCommand(() =>
+                fileMenu.Items.Add(CreateMenuItem(exitHeader, new RelayCommand(() =>
                     {
                         Application app = Application.Current;
 
@@ -472,16 +472,16 @@ public partial class MainViewModel : ObservableObject
 
                 // The Settings menu holds JSON import and export of the generation settings, plus
                 // the general settings window.
-                string settingsPrefix = Application.Current?.TryFindResource("Menu_Settings") as string ?? "Einstellungen";
-                string importJsonPrefix = Application.Current?.TryFindResource("Btn_ImportJson") as string ?? "Einstellungen aus JSON importieren";
-                string exportJsonPrefix = Application.Current?.TryFindResource("Btn_ExportJson") as string ?? "Einstellungen als JSON exportieren";
-                string settingsBtnPrefix = Application.Current?.TryFindResource("Btn_Settings") as string ?? "Einstellungen";
+                string settingsHeader = Application.Current?.TryFindResource("Menu_Settings") as string ?? "Einstellungen";
+                string importJsonHeader = Application.Current?.TryFindResource("Btn_ImportJson") as string ?? "Einstellungen aus JSON importieren";
+                string exportJsonHeader = Application.Current?.TryFindResource("Btn_ExportJson") as string ?? "Einstellungen als JSON exportieren";
+                string settingsBtnHeader = Application.Current?.TryFindResource("Btn_Settings") as string ?? "Einstellungen";
 
-                CydetraMenuItem settingsMenu = CreateMenuItem(settingsPrefix);
-                settingsMenu.Items.Add(CreateMenuItem(importJsonPrefix, ImportJsonCommand, "Strg+O", Key.O, ModifierKeys.Control));
-                settingsMenu.Items.Add(CreateMenuItem(exportJsonPrefix, ExportJsonCommand, "Strg+E", Key.E, ModifierKeys.Control));
+                CydetraMenuItem settingsMenu = CreateMenuItem(settingsHeader);
+                settingsMenu.Items.Add(CreateMenuItem(importJsonHeader, ImportJsonCommand, "Strg+O", Key.O, ModifierKeys.Control));
+                settingsMenu.Items.Add(CreateMenuItem(exportJsonHeader, ExportJsonCommand, "Strg+E", Key.E, ModifierKeys.Control));
                 settingsMenu.Items.Add(new CydetraMenuSeparator());
-                settingsMenu.Items.Add(CreateMenuItem(settingsBtnPrefix, new RelayCommand(() =>
+                settingsMenu.Items.Add(CreateMenuItem(settingsBtnHeader, new RelayCommand(() =>
                 {
                     // Modal, and owned by the main window, so the window stays in front of its
                     // owner while open.
@@ -490,18 +490,18 @@ public partial class MainViewModel : ObservableObject
                     win.ShowDialog();
                 }), "Strg+,", Key.OemComma, ModifierKeys.Control));
 
-                string helpPrefix = Application.Current?.TryFindResource("Menu_Help") as string ?? "Hilfe";
-                string aboutPrefix = Application.Current?.TryFindResource("Btn_About") as string ?? "Über ...";
-                string legalPrefix = Application.Current?.TryFindResource("Btn_Legal") as string ?? "Legal";
+                string helpHeader = Application.Current?.TryFindResource("Menu_Help") as string ?? "Hilfe";
+                string aboutHeader = Application.Current?.TryFindResource("Btn_About") as string ?? "Über ...";
+                string legalHeader = Application.Current?.TryFindResource("Btn_Legal") as string ?? "Legal";
 
-                CydetraMenuItem helpMenu = CreateMenuItem(helpPrefix);
+                CydetraMenuItem helpMenu = CreateMenuItem(helpHeader);
                 // The Legal entry has no key, so CreateMenuItem records no shortcut for it and it
                 // is reachable only through the menu.
-                helpMenu.Items.Add(CreateMenuItem(legalPrefix, new RelayCommand(() => MainWindow.OpenLegalUrl())));
+                helpMenu.Items.Add(CreateMenuItem(legalHeader, new RelayCommand(() => MainWindow.OpenLegalUrl())));
                 helpMenu.Items.Add(new CydetraMenuSeparator());
                 // F1 is passed without modifiers, so CreateMenuItem records it as
                 // ModifierKeys.None.
-                helpMenu.Items.Add(CreateMenuItem(aboutPrefix, new RelayCommand(() =>
+                helpMenu.Items.Add(CreateMenuItem(aboutHeader, new RelayCommand(() =>
                 {
                     var win = AboutWindowFactory.Create();
                     win.Owner = Application.Current.MainWindow;
@@ -727,14 +727,14 @@ public partial class MainViewModel : ObservableObject
                         {
                             // Both time texts must parse. TimeSpan.TryParse accepts more than
                             // HH:mm; a bare number such as "2", for example, is read as two days.
-                            if (!TryParseHm(CalendarStartTimeText, out var sTs) || !TryParseHm(CalendarEndTimeText, out var eTs))
+                            if (!TryParseHm(CalendarStartTimeText, out var startTime) || !TryParseHm(CalendarEndTimeText, out var endTime))
                             { errorMessage = app?.TryFindResource("Msg_InvalidCalendarTimes") as string ?? "Start- und Endzeit erforderlich"; return false; }
                             // Only the date part of each picker is kept, so the time of day comes
                             // from the text field alone, exactly as ApplyTime builds it for the
                             // payload.
-                            var sdt = CalendarStart.Value.Date + sTs;
-                            var edt = CalendarEnd.Value.Date + eTs;
-                            if (sdt > edt) { errorMessage = app?.TryFindResource("Msg_InvalidCalendarRange") as string ?? "Start darf nicht nach Ende liegen"; return false; }
+                            var startDateTime = CalendarStart.Value.Date + startTime;
+                            var endDateTime = CalendarEnd.Value.Date + endTime;
+                            if (startDateTime > endDateTime) { errorMessage = app?.TryFindResource("Msg_InvalidCalendarRange") as string ?? "Start darf nicht nach Ende liegen"; return false; }
                         }
                         else
                         {
@@ -843,13 +843,12 @@ public partial class MainViewModel : ObservableObject
                 if (sfd.ShowDialog() == true)
                 {
                     string payload = BuildPayload();
-                    var eff = GetEffectiveLogoSettings();
                     byte[] png = _qr.GeneratePngBytes(payload,
                                                       GetEffectiveEccLevel(),
                                                       Settings.PixelsPerModule,
                                                       Settings.ForegroundHex,
                                                       Settings.BackgroundHex,
-                                                      eff);
+                                                      GetEffectiveLogoSettings());
 
                     // File.WriteAllBytes replaces any existing file at the chosen path.
                     File.WriteAllBytes(sfd.FileName, png);
@@ -864,13 +863,12 @@ public partial class MainViewModel : ObservableObject
                 if (sfd.ShowDialog() == true)
                 {
                     string payload = BuildPayload();
-                    var eff = GetEffectiveLogoSettings();
                     string svg = _qr.GenerateSvg(payload,
                                              GetEffectiveEccLevel(),
                                              Settings.PixelsPerModule,
                                              Settings.ForegroundHex,
                                              Settings.BackgroundHex,
-                                             eff);
+                                             GetEffectiveLogoSettings());
 
                     // QrService returns the SVG as text, so it is written with File.WriteAllText.
                     File.WriteAllText(sfd.FileName, svg);
@@ -885,13 +883,12 @@ public partial class MainViewModel : ObservableObject
                 if (sfd.ShowDialog() == true)
                 {
                     string payload = BuildPayload();
-                    var eff = GetEffectiveLogoSettings();
                     byte[] pdf = _qr.GeneratePdf(payload,
                                              GetEffectiveEccLevel(),
                                              Settings.PixelsPerModule,
                                              Settings.ForegroundHex,
                                              Settings.BackgroundHex,
-                                             eff,
+                                             GetEffectiveLogoSettings(),
                                              100);
 
                     File.WriteAllBytes(sfd.FileName, pdf);
@@ -906,13 +903,12 @@ public partial class MainViewModel : ObservableObject
                 if (sfd.ShowDialog() == true)
                 {
                     string payload = BuildPayload();
-                    var eff = GetEffectiveLogoSettings();
                     var webp = _qr.GenerateWebP(payload,
                                                 GetEffectiveEccLevel(),
                                                 Settings.PixelsPerModule,
                                                 Settings.ForegroundHex,
                                                 Settings.BackgroundHex,
-                                                eff);
+                                                GetEffectiveLogoSettings());
 
                     File.WriteAllBytes(sfd.FileName, webp);
                 }
@@ -927,13 +923,12 @@ public partial class MainViewModel : ObservableObject
                 if (sfd.ShowDialog() == true)
                 {
                     string payload = BuildPayload();
-                    var eff = GetEffectiveLogoSettings();
                     var tif = _qr.GenerateTiff(payload,
                                                GetEffectiveEccLevel(),
                                                Settings.PixelsPerModule,
                                                Settings.ForegroundHex,
                                                Settings.BackgroundHex,
-                                               eff);
+                                               GetEffectiveLogoSettings());
 
                     File.WriteAllBytes(sfd.FileName, tif);
                 }
@@ -946,13 +941,12 @@ public partial class MainViewModel : ObservableObject
                 if (sfd.ShowDialog() == true)
                 {
                     string payload = BuildPayload();
-                    var eff = GetEffectiveLogoSettings();
                     byte[] ico = _qr.GenerateIco(payload,
                                                  GetEffectiveEccLevel(),
                                                  Settings.PixelsPerModule,
                                                  Settings.ForegroundHex,
                                                  Settings.BackgroundHex,
-                                                 eff);
+                                                 GetEffectiveLogoSettings());
 
                     File.WriteAllBytes(sfd.FileName, ico);
                 }
@@ -969,13 +963,12 @@ public partial class MainViewModel : ObservableObject
                 if (sfd.ShowDialog() == true)
                 {
                     string payload = BuildPayload();
-                    var eff = GetEffectiveLogoSettings();
                     string json = _qr.ExportAsJson(payload,
                                                GetEffectiveEccLevel(),
                                                Settings.PixelsPerModule,
                                                Settings.ForegroundHex,
                                                Settings.BackgroundHex,
-                                               eff);
+                                               GetEffectiveLogoSettings());
 
                     File.WriteAllText(sfd.FileName, json);
                 }
@@ -1076,13 +1069,12 @@ public partial class MainViewModel : ObservableObject
                 try
                 {
                     string payload = BuildPayload();
-                    var eff = GetEffectiveLogoSettings();
                     byte[] png = _qr.GeneratePngBytes(payload,
                                                       GetEffectiveEccLevel(),
                                                       Settings.PixelsPerModule,
                                                       Settings.ForegroundHex,
                                                       Settings.BackgroundHex,
-                                                      eff);
+                                                      GetEffectiveLogoSettings());
                     using (var ms = new MemoryStream(png))
                     {
                         var bmp = new BitmapImage();
@@ -1276,7 +1268,6 @@ public partial class MainViewModel : ObservableObject
             partial void OnPhoneNumberChanged(string value) => GenerateCommand?.NotifyCanExecuteChanged();
             partial void OnUrlInputChanged(string value) => GenerateCommand?.NotifyCanExecuteChanged();
 
-            // New content partials
             partial void OnWhatsAppNumberChanged(string value) => GenerateCommand?.NotifyCanExecuteChanged();
             partial void OnWhatsAppMessageChanged(string value) => GenerateCommand?.NotifyCanExecuteChanged();
             partial void OnBookmarkUrlChanged(string value) => GenerateCommand?.NotifyCanExecuteChanged();
