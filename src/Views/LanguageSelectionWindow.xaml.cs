@@ -67,7 +67,7 @@ public partial class LanguageSelectionWindow : CydetraDlgWindow
             for (int i = 0; i < System.Windows.Media.VisualTreeHelper.GetChildrenCount(depObj); i++)
             {
                 DependencyObject? child = System.Windows.Media.VisualTreeHelper.GetChild(depObj, i);
-                if (child != null && child is T t)
+                if (child is T t)
                 {
                     yield return t;
                 }

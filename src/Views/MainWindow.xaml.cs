@@ -65,7 +65,7 @@ public partial class MainWindow : CydetraWindow
     private void MainWindow_Loaded(object? sender, RoutedEventArgs e)
     {
         // Erst nach Loaded registrieren, damit die ShortcutCommands von der View-Model bereitstehen
-        if (this.DataContext is cydetra.qr.ViewModels.MainViewModel viewModel)
+        if (this.DataContext is MainViewModel viewModel)
         {
             viewModel.RegisterMenuShortcuts(this);
         }
